@@ -27,8 +27,8 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
 			// Every new row starts at the shared start revision; the instance carries no revision
 			// of its own.
 			await binaryImport.WriteAsync(SydeVia.Wattle3.Mappers.Constants.StartRevision, NpgsqlDbType.Bigint, cancellationToken).ConfigureAwait(false);
-			await binaryImport.WriteAsync(instance.CreateDate, NpgsqlDbType.Timestamp, cancellationToken).ConfigureAwait(false);
-			await binaryImport.WriteAsync(instance.ModificationDate, NpgsqlDbType.Timestamp, cancellationToken).ConfigureAwait(false);
+			await binaryImport.WriteAsync(instance.CreateDate, NpgsqlDbType.TimestampTz, cancellationToken).ConfigureAwait(false);
+			await binaryImport.WriteAsync(instance.ModificationDate, NpgsqlDbType.TimestampTz, cancellationToken).ConfigureAwait(false);
 			await binaryImport.WriteAsync(instance.SerialNumber, NpgsqlDbType.Bigint, cancellationToken).ConfigureAwait(false);
 			await binaryImport.WriteAsync(instance.SerialDisplayNumber1, NpgsqlDbType.Text, cancellationToken).ConfigureAwait(false);
 			await binaryImport.WriteAsync(instance.SerialDisplayNumber2, NpgsqlDbType.Text, cancellationToken).ConfigureAwait(false);
@@ -56,8 +56,8 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
 			// Synchronous twin of the async writer; any column change must be made in both.
 			binaryImport.Write(instance.Id, NpgsqlDbType.Bigint);
 			binaryImport.Write(SydeVia.Wattle3.Mappers.Constants.StartRevision, NpgsqlDbType.Bigint);
-			binaryImport.Write(instance.CreateDate, NpgsqlDbType.Timestamp);
-			binaryImport.Write(instance.ModificationDate, NpgsqlDbType.Timestamp);
+			binaryImport.Write(instance.CreateDate, NpgsqlDbType.TimestampTz);
+			binaryImport.Write(instance.ModificationDate, NpgsqlDbType.TimestampTz);
 			binaryImport.Write(instance.SerialNumber, NpgsqlDbType.Bigint);
 			binaryImport.Write(instance.SerialDisplayNumber1, NpgsqlDbType.Text);
 			binaryImport.Write(instance.SerialDisplayNumber2, NpgsqlDbType.Text);

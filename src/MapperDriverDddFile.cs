@@ -1320,7 +1320,7 @@ FROM driver_ddd_file"
 					//-- File='{AppProject}/DataAccess.PostgreSql/Scripts/Implements/{DomainObject}/{Mapper.Interface}/GetEnumerator.select.cs.sql'
 					//-- EndFile='{AppProject}/DataAccess.PostgreSql/Scripts/Implements/{DomainObject}/{Mapper.Interface}/GetEnumerator.select.cs.sql'
 
-					ExpandCommand(command, conditionsSql: null, orderBySql: null, limitSql: null, (IPostgreSqlMapperSelectFilter)selectFilter);
+					ExpandCommand(command, where: null, orderBy: null, limit: null, (IPostgreSqlMapperSelectFilter)selectFilter);
 				}
 				catch (Exception exception)
 				{
@@ -1438,7 +1438,7 @@ FROM driver_ddd_file"
 					//-- File='{AppProject}/DataAccess.PostgreSql/Scripts/Implements/{DomainObject}/{Mapper.Interface}/GetEnumerator.select.cs.sql'
 					//-- EndFile='{AppProject}/DataAccess.PostgreSql/Scripts/Implements/{DomainObject}/{Mapper.Interface}/GetEnumerator.select.cs.sql'
 
-					ExpandCommand(command, conditionsSql: null, orderBySql: null, limitSql: null, (IPostgreSqlMapperSelectFilter)selectFilter);
+					ExpandCommand(command, where: null, orderBy: null, limit: null, (IPostgreSqlMapperSelectFilter)selectFilter);
 				}
 				catch (Exception exception)
 				{
@@ -1560,7 +1560,7 @@ FROM driver_ddd_file"
 					}
 					//-- EndFile='{AppProject}/DataAccess.PostgreSql/Scripts/Implements/{DomainObject}/{Mapper.Interface}/GetEnumerator.Page.pre.cs.sql'
 					//-- File='{AppProject}/DataAccess.PostgreSql/Scripts/Implements/{DomainObject}/{Mapper.Interface}/GetEnumerator.Page.select.cs.sql'
-					ExpandCommand(command, conditionsSql: null, orderBySql: " Id DESC ", limitSql: " LIMIT @__PageSize OFFSET @__SkipCount ", (IPostgreSqlMapperSelectFilter)selectFilter);
+					ExpandCommand(command, where: null, orderBy: " Id DESC ", limit: " LIMIT @__PageSize OFFSET @__SkipCount ", (IPostgreSqlMapperSelectFilter)selectFilter);
 					//-- EndFile='{AppProject}/DataAccess.PostgreSql/Scripts/Implements/{DomainObject}/{Mapper.Interface}/GetEnumerator.Page.select.cs.sql'
 				}
 				catch (Exception exception)
@@ -1691,7 +1691,7 @@ FROM driver_ddd_file"
 					}
 					//-- EndFile='{AppProject}/DataAccess.PostgreSql/Scripts/Implements/{DomainObject}/{Mapper.Interface}/GetEnumeratorIdentities.Page.pre.cs.sql'
 					//-- File='{AppProject}/DataAccess.PostgreSql/Scripts/Implements/{DomainObject}/{Mapper.Interface}/GetEnumeratorIdentities.Page.select.cs.sql'
-					ExpandCommand(command, conditionsSql: null, orderBySql: " Id DESC ", limitSql: " LIMIT @__PageSize OFFSET @__SkipCount ", (IPostgreSqlMapperSelectFilter)selectFilter);
+					ExpandCommand(command, where: null, orderBy: " Id DESC ", limit: " LIMIT @__PageSize OFFSET @__SkipCount ", (IPostgreSqlMapperSelectFilter)selectFilter);
 					//-- EndFile='{AppProject}/DataAccess.PostgreSql/Scripts/Implements/{DomainObject}/{Mapper.Interface}/GetEnumeratorIdentities.Page.select.cs.sql'
 				}
 				catch (Exception exception)

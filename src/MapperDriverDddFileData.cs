@@ -42,7 +42,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
             // TableName is an expression-bodied property that returns a constant, so it can
             // already be read here before the constructor body finishes. The partitions manager is
             // bound to the same table name that every query in this class uses.
-            Partitions = new PartitionsManager(exceptionPolicy, TableName, Level.L2, false);
+            Partitions = new PartitionsManager(exceptionPolicy, TableName, Level.Level2, false);
         }
 
 
@@ -63,7 +63,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
             // This is built the same way as in the shorter constructor, so Partitions is never
             // null whichever constructor is used. The monitor and memory cache passed to the base
             // may be default here.
-            Partitions = new PartitionsManager(exceptionPolicy, TableName, Level.L2, false);
+            Partitions = new PartitionsManager(exceptionPolicy, TableName, Level.Level2, false);
         }
         #endregion
 
@@ -1203,8 +1203,8 @@ FROM driver_ddd_file_data";
                     // With no ORDER BY and no row limit, rows come back in whatever order the
                     // database returns them. Only the optional filter extends the SQL.
                     ExpandCommand(command,
-                        orderByText: null,
-                        rowsText: null,
+                        orderBy: null,
+                        limit: null,
                         selectFilter: (IPostgreSqlMapperSelectFilter?)selectFilter);
                 }
                 catch (Exception exception)
@@ -1332,8 +1332,8 @@ FROM driver_ddd_file_data";
                     // This applies the filter only, with no ordering and no limit, as in
                     // GetEnumerator.
                     ExpandCommand(command,
-                        orderByText: null,
-                        rowsText: null,
+                        orderBy: null,
+                        limit: null,
                         selectFilter: (IPostgreSqlMapperSelectFilter?)selectFilter);
                 }
                 catch (Exception exception)
@@ -1475,8 +1475,8 @@ FROM driver_ddd_file_data"}";
                     // overlap or skip rows while the data is unchanged. Page 1 holds the highest
                     // ids.
                     ExpandCommand(command,
-                        orderByText: " Id DESC ",
-                        rowsText: " LIMIT @__PageSize OFFSET @__SkipCount ",
+                        orderBy: " Id DESC ",
+                        limit: " LIMIT @__PageSize OFFSET @__SkipCount ",
                         selectFilter: (IPostgreSqlMapperSelectFilter?)selectFilter);
                 }
                 catch (Exception exception)
@@ -1615,8 +1615,8 @@ FROM driver_ddd_file_data"}";
                     // page N of ids matches page N of objects under the same filter, provided the
                     // data is unchanged.
                     ExpandCommand(command,
-                        orderByText: " Id DESC ",
-                        rowsText: " LIMIT @__PageSize OFFSET @__SkipCount ",
+                        orderBy: " Id DESC ",
+                        limit: " LIMIT @__PageSize OFFSET @__SkipCount ",
                         selectFilter: (IPostgreSqlMapperSelectFilter?)selectFilter);
                 }
                 catch (Exception exception)

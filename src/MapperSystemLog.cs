@@ -35,7 +35,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
             IPostgreSqlMapperSelectFilterFactory selectFilterFactory)
             : base(
                   description: "Маппер данных состояния доменного объекта 'Системный лог' в БД",
-                  name: WellknownMappers.SystemLog,
+                  mapperId: WellknownMappers.SystemLog,
                   selectFilterFactory: selectFilterFactory,
                   exceptionPolicy: exceptionPolicy,
                   null,
@@ -46,7 +46,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
             Partitions = new PartitionsManager(
                 exceptionPolicy: exceptionPolicy,
                 tableName: TableName,
-                idLevel: Level.Second,
+                level: Level.Second,
                 false);
         }
 
@@ -59,7 +59,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
             IInfrastructureMonitorMapper? infrastructureMonitor = null)
             : base(
                   description: "Маппер данных состояния доменного объекта 'Системный лог' в БД",
-                  name: WellknownMappers.SystemLog,
+                  mapperId: WellknownMappers.SystemLog,
                   selectFilterFactory: selectFilterFactory,
                   exceptionPolicy: exceptionPolicy,
                   infrastructureMonitor: infrastructureMonitor,
@@ -70,7 +70,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
             Partitions = new PartitionsManager(
                 exceptionPolicy: exceptionPolicy,
                 tableName: TableName,
-                idLevel: Level.Second,
+                level: Level.Second,
                 false);
         }
         #endregion

@@ -19,6 +19,7 @@ using Npgsql;
 using SydeVia.Tachograph.Processing.Generated.Interface;
 using SydeVia.Wattle3.DomainObjects.Interfaces;
 using SydeVia.Wattle3.Infrastructures.Interfaces.Monitors;
+using SydeVia.Wattle3.Mappers;
 using SydeVia.Wattle3.Mappers.Interfaces;
 using SydeVia.Wattle3.Mappers.PostgreSql;
 using SydeVia.Wattle3.Caching.Interfaces;
@@ -46,7 +47,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
 		{
 			// The partition manager is given the same table name that TableName returns. Both must
 			// change together.
-			Partitions = new PartitionsManager(exceptionPolicy, "th_identity_event", Level.L2, false);
+			Partitions = new PartitionsManager(exceptionPolicy, "th_identity_event", Level.Level2, false);
 		}
 
 		/// <summary>
@@ -57,7 +58,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
 		{
 			// Same table name as TableName, so partition handling and queries stay on the same
 			// table.
-			Partitions = new PartitionsManager(exceptionPolicy, "th_identity_event", Level.L2, false);
+			Partitions = new PartitionsManager(exceptionPolicy, "th_identity_event", Level.Level2, false);
 		}
 
 		/// <summary>

@@ -35,7 +35,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
             IMappersExceptionPolicy exceptionPolicy,
             IPostgreSqlMapperSelectFilterFactory selectFilterFactory)
             : base(
-                  name: "Маппер данных состояния доменного объекта 'Агрегаты - состояние тахографа и навигация' в БД",
+                  description: "Маппер данных состояния доменного объекта 'Агрегаты - состояние тахографа и навигация' в БД",
                   mapperId: SydeVia.Tachograph.Processing.Generated.Interface.WellknownMappers.TachographNavigationAggregates,
                   selectFilterFactory: selectFilterFactory,
                   exceptionPolicy: exceptionPolicy,
@@ -50,7 +50,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
             IInfrastructureMonitorMapper infrastructureMonitor = default,
             IMemoryCache<SydeVia.Tachograph.Processing.Generated.Interface.TachographNavigationAggregatesDtoActual,long> actualDtoMemoryCache = default)
             : base(
-                  name: "Маппер данных состояния доменного объекта 'Агрегаты - состояние тахографа и навигация' в БД",
+                  description: "Маппер данных состояния доменного объекта 'Агрегаты - состояние тахографа и навигация' в БД",
                   mapperId: SydeVia.Tachograph.Processing.Generated.Interface.WellknownMappers.TachographNavigationAggregates,
                   selectFilterFactory: selectFilterFactory,
                   exceptionPolicy: exceptionPolicy,
@@ -1228,7 +1228,7 @@ CustomerId
 FROM th_navigation_aggregates";
                    // No ORDER BY is added, so the row order is whatever the database returns. The
                    // filter may still add WHERE clauses and parameters.
-                   ExpandCommand(command, sqlBody: default, sqlOrderBy: default, sqlLimit: default, (IPostgreSqlMapperSelectFilter)selectFilter);
+                   ExpandCommand(command, where: default, orderBy: default, limit: default, (IPostgreSqlMapperSelectFilter)selectFilter);
                 }
                 catch (Exception exception)
                 {
@@ -1329,7 +1329,7 @@ Data,
 TachographId,
 CustomerId
 FROM th_navigation_aggregates";
-                   ExpandCommand(command, sqlBody: default, sqlOrderBy: default, sqlLimit: default, (IPostgreSqlMapperSelectFilter)selectFilter);
+                   ExpandCommand(command, where: default, orderBy: default, limit: default, (IPostgreSqlMapperSelectFilter)selectFilter);
                 }
                 catch (Exception exception)
                 {
@@ -1444,7 +1444,7 @@ FROM th_navigation_aggregates";
                    // Ordering by Id DESC gives a deterministic order, so LIMIT/OFFSET pages do not
                    // overlap or skip rows between calls while the data is unchanged. Page 1 holds
                    // the highest ids.
-                   ExpandCommand(command, sqlBody: default, " Id DESC ", " LIMIT @__PageSize OFFSET @__SkipCount ", (IPostgreSqlMapperSelectFilter)selectFilter);
+                   ExpandCommand(command, where: default, " Id DESC ", " LIMIT @__PageSize OFFSET @__SkipCount ", (IPostgreSqlMapperSelectFilter)selectFilter);
                 }
                 catch (Exception exception)
                 {
@@ -1548,7 +1548,7 @@ FROM th_navigation_aggregates";
             command.Parameters.Add(parameterPageSize);
                    // The descending Id order matches GetEnumeratorPage, so the id pages line up
                    // with the record pages for the same filter.
-                   ExpandCommand(command, sqlBody: default, " Id DESC ", " LIMIT @__PageSize OFFSET @__SkipCount ", (IPostgreSqlMapperSelectFilter)selectFilter);
+                   ExpandCommand(command, where: default, " Id DESC ", " LIMIT @__PageSize OFFSET @__SkipCount ", (IPostgreSqlMapperSelectFilter)selectFilter);
                 }
                 catch (Exception exception)
                 {
@@ -1618,7 +1618,7 @@ FROM th_navigation_aggregates";
                    // COUNT(*) returns bigint in PostgreSQL, so the scalar unboxes to long. The
                    // filter may add WHERE clauses, and no limit is applied.
                    command.CommandText = @"SELECT COUNT(*) FROM th_navigation_aggregates";
-                   ExpandCommand(command, selectFilter: selectFilter as IPostgreSqlMapperSelectFilter, sqlLimit: default);
+                   ExpandCommand(command, selectFilter: selectFilter as IPostgreSqlMapperSelectFilter, limit: default);
                    command.Prepare();
 
                    return (long)command.ExecuteScalar();

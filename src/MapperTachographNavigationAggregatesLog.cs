@@ -1093,8 +1093,8 @@ FROM th_navigation_aggregates_log";
 				// records come first and pages stay stable as long as no rows are added between
 				// calls.
 				ExpandCommand(command,
-					parsingRestriction: " Id DESC ",
-					parsingFunctionWithRestriction: " LIMIT @__PageSize OFFSET @__SkipCount ",
+					orderBy: " Id DESC ",
+					limit: " LIMIT @__PageSize OFFSET @__SkipCount ",
 					selectFilter: (IPostgreSqlMapperSelectFilter?)selectFilter);
 			}
 			catch (Exception exception)
@@ -1194,8 +1194,8 @@ FROM th_navigation_aggregates_log";
 				// Uses the same descending Id order and paging as GetEnumeratorPage, so the ids
 				// returned here match the records of the same page there.
 				ExpandCommand(command,
-					parsingRestriction: " Id DESC ",
-					parsingFunctionWithRestriction: " LIMIT @__PageSize OFFSET @__SkipCount ",
+					orderBy: " Id DESC ",
+					limit: " LIMIT @__PageSize OFFSET @__SkipCount ",
 					selectFilter: (IPostgreSqlMapperSelectFilter?)selectFilter);
 			}
 			catch (Exception exception)

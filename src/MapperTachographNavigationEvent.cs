@@ -38,7 +38,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
 			IPostgreSqlMapperSelectFilterFactory selectFilterFactory)
 			: base(
 				description: "Маппер данных состояния доменного объекта 'Состояние тахографа и навигация' в БД",
-				id: WellknownMappers.TachographNavigationEvent,
+				mapperId: WellknownMappers.TachographNavigationEvent,
 				selectFilterFactory: selectFilterFactory,
 				exceptionPolicy: exceptionPolicy,
 				infrastructureMonitor: null)
@@ -66,7 +66,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
 			IInfrastructureMonitorMapper infrastructureMonitor = null)
 			: base(
 				description: "Маппер данных состояния доменного объекта 'Состояние тахографа и навигация' в БД",
-				id: WellknownMappers.TachographNavigationEvent,
+				mapperId: WellknownMappers.TachographNavigationEvent,
 				selectFilterFactory: selectFilterFactory,
 				exceptionPolicy: exceptionPolicy,
 				infrastructureMonitor: infrastructureMonitor)
@@ -1252,7 +1252,7 @@ FROM th_navigation_event";
 					ExpandCommand(
 						command, 
 						orderBy: " Id DESC ",
-						offsetFetch: " LIMIT @__PageSize OFFSET @__SkipCount ",
+						limit: " LIMIT @__PageSize OFFSET @__SkipCount ",
 						selectFilter: (IPostgreSqlMapperSelectFilter)selectFilter);
 				}
 				catch (Exception exception)
@@ -1375,7 +1375,7 @@ FROM th_navigation_event";
 					ExpandCommand(
 						command, 
 						orderBy: " Id DESC ",
-						offsetFetch: " LIMIT @__PageSize OFFSET @__SkipCount ",
+						limit: " LIMIT @__PageSize OFFSET @__SkipCount ",
 						selectFilter: (IPostgreSqlMapperSelectFilter)selectFilter);
 				}
 				catch (Exception exception)

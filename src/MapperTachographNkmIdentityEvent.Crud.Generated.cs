@@ -919,7 +919,7 @@ FROM th_nkmidentity_event";
 					command.Parameters.Add(new NpgsqlParameter<int>("@__PageSize", NpgsqlDbType.Integer){ TypedValue = pageSize } );
 					// Ordering and limit are passed separately so the filter's conditions are
 					// placed before ORDER BY and LIMIT.
-					ExpandCommand(command, orderAsText: " Id DESC ", limitPartAsText: " LIMIT @__PageSize OFFSET @__SkipCount ", selectFilter: (IPostgreSqlMapperSelectFilter)selectFilter);
+					ExpandCommand(command, orderBy: " Id DESC ", limit: " LIMIT @__PageSize OFFSET @__SkipCount ", selectFilter: (IPostgreSqlMapperSelectFilter)selectFilter);
 					#endregion
 				}
 				catch (Exception exception)
@@ -1005,7 +1005,7 @@ FROM th_nkmidentity_event";
 					command.CommandText = @"SELECT Id FROM th_nkmidentity_event";
 					command.Parameters.Add(new NpgsqlParameter<long>("@__SkipCount", NpgsqlDbType.Bigint){ TypedValue = (pageIndex - 1L) * pageSize } );
 					command.Parameters.Add(new NpgsqlParameter<int>("@__PageSize", NpgsqlDbType.Integer){ TypedValue = pageSize } );
-					ExpandCommand(command, orderAsText: " Id DESC ", limitPartAsText: " LIMIT @__PageSize OFFSET @__SkipCount ", selectFilter: (IPostgreSqlMapperSelectFilter)selectFilter);
+					ExpandCommand(command, orderBy: " Id DESC ", limit: " LIMIT @__PageSize OFFSET @__SkipCount ", selectFilter: (IPostgreSqlMapperSelectFilter)selectFilter);
 					#endregion
 				}
 				catch (Exception exception)

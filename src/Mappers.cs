@@ -226,7 +226,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                 ,
                 selectFilterFactory: m_selectFilterFactory
                 ,
-                infrastructureMonitorMapper: new
+                infrastructureMonitor: new
                     InfrastructureMonitorMapper
                     (
                         timeService: cx.TimeService
@@ -240,7 +240,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                         memoryCacheInfrastructureMonitors: memoryCacheTask.InfrastructureMonitor
                     )
                 ,
-                memoryCache: memoryCacheTask
+                actualDtoMemoryCache: memoryCacheTask
             );
             // The plain mapper registered in the constructor is removed and disposed before the
             // cached one is added under the same MapperId; adding without removing would leave two
@@ -294,7 +294,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                 ,
                 selectFilterFactory: m_selectFilterFactory
                 ,
-                infrastructureMonitorMapper: new
+                infrastructureMonitor: new
                     InfrastructureMonitorMapper
                     (
                         timeService: cx.TimeService
@@ -308,7 +308,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                         memoryCacheInfrastructureMonitors: memoryCacheTachographCustomerProfile.InfrastructureMonitor
                     )
                 ,
-                memoryCache: memoryCacheTachographCustomerProfile
+                actualDtoMemoryCache: memoryCacheTachographCustomerProfile
             );
             RemoveMapper(mapperTachographCustomerProfile.MapperId).SilentDispose();
             AddMapper(mapperTachographCustomerProfile);
@@ -359,7 +359,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                 ,
                 selectFilterFactory: m_selectFilterFactory
                 ,
-                infrastructureMonitorMapper: new
+                infrastructureMonitor: new
                     InfrastructureMonitorMapper
                     (
                         timeService: cx.TimeService
@@ -373,7 +373,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                         memoryCacheInfrastructureMonitors: memoryCacheCustomer.InfrastructureMonitor
                     )
                 ,
-                memoryCache: memoryCacheCustomer
+                actualDtoMemoryCache: memoryCacheCustomer
             );
             RemoveMapper(mapperCustomer.MapperId).SilentDispose();
             AddMapper(mapperCustomer);
@@ -424,7 +424,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                 ,
                 selectFilterFactory: m_selectFilterFactory
                 ,
-                infrastructureMonitorMapper: new
+                infrastructureMonitor: new
                     InfrastructureMonitorMapper
                     (
                         timeService: cx.TimeService
@@ -438,7 +438,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                         memoryCacheInfrastructureMonitors: memoryCacheTachograph.InfrastructureMonitor
                     )
                 ,
-                memoryCache: memoryCacheTachograph
+                actualDtoMemoryCache: memoryCacheTachograph
             );
             RemoveMapper(mapperTachograph.MapperId).SilentDispose();
             AddMapper(mapperTachograph);
@@ -489,7 +489,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                 ,
                 selectFilterFactory: m_selectFilterFactory
                 ,
-                infrastructureMonitorMapper: new
+                infrastructureMonitor: new
                     InfrastructureMonitorMapper
                     (
                         timeService: cx.TimeService
@@ -503,7 +503,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                         memoryCacheInfrastructureMonitors: memoryCacheTachographIdentitySnapshot.InfrastructureMonitor
                     )
                 ,
-                memoryCache: memoryCacheTachographIdentitySnapshot
+                actualDtoMemoryCache: memoryCacheTachographIdentitySnapshot
             );
             RemoveMapper(mapperTachographIdentitySnapshot.MapperId).SilentDispose();
             AddMapper(mapperTachographIdentitySnapshot);
@@ -554,7 +554,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                 ,
                 selectFilterFactory: m_selectFilterFactory
                 ,
-                infrastructureMonitorMapper: new
+                infrastructureMonitor: new
                     InfrastructureMonitorMapper
                     (
                         timeService: cx.TimeService
@@ -568,7 +568,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                         memoryCacheInfrastructureMonitors: memoryCacheTachographNkmIdentitySnapshot.InfrastructureMonitor
                     )
                 ,
-                memoryCache: memoryCacheTachographNkmIdentitySnapshot
+                actualDtoMemoryCache: memoryCacheTachographNkmIdentitySnapshot
             );
             RemoveMapper(mapperTachographNkmIdentitySnapshot.MapperId).SilentDispose();
             AddMapper(mapperTachographNkmIdentitySnapshot);
@@ -619,7 +619,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                 ,
                 selectFilterFactory: m_selectFilterFactory
                 ,
-                infrastructureMonitorMapper: new
+                infrastructureMonitor: new
                     InfrastructureMonitorMapper
                     (
                         timeService: cx.TimeService
@@ -633,7 +633,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                         memoryCacheInfrastructureMonitors: memoryCacheTachographNavigationSnapshot.InfrastructureMonitor
                     )
                 ,
-                memoryCache: memoryCacheTachographNavigationSnapshot
+                actualDtoMemoryCache: memoryCacheTachographNavigationSnapshot
             );
             RemoveMapper(mapperTachographNavigationSnapshot.MapperId).SilentDispose();
             AddMapper(mapperTachographNavigationSnapshot);
@@ -684,7 +684,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                 ,
                 selectFilterFactory: m_selectFilterFactory
                 ,
-                infrastructureMonitorMapper: new
+                infrastructureMonitor: new
                     InfrastructureMonitorMapper
                     (
                         timeService: cx.TimeService
@@ -698,7 +698,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                         memoryCacheInfrastructureMonitors: memoryCacheTachographNkmActivateSnapshot.InfrastructureMonitor
                     )
                 ,
-                memoryCache: memoryCacheTachographNkmActivateSnapshot
+                actualDtoMemoryCache: memoryCacheTachographNkmActivateSnapshot
             );
             RemoveMapper(mapperTachographNkmActivateSnapshot.MapperId).SilentDispose();
             AddMapper(mapperTachographNkmActivateSnapshot);
@@ -749,7 +749,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                 ,
                 selectFilterFactory: m_selectFilterFactory
                 ,
-                infrastructureMonitorMapper: new
+                infrastructureMonitor: new
                     InfrastructureMonitorMapper
                     (
                         timeService: cx.TimeService
@@ -763,7 +763,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                         memoryCacheInfrastructureMonitors: memoryCacheTachographNavigationAggregates.InfrastructureMonitor
                     )
                 ,
-                memoryCache: memoryCacheTachographNavigationAggregates
+                actualDtoMemoryCache: memoryCacheTachographNavigationAggregates
             );
             RemoveMapper(mapperTachographNavigationAggregates.MapperId).SilentDispose();
             AddMapper(mapperTachographNavigationAggregates);
@@ -814,7 +814,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                 ,
                 selectFilterFactory: m_selectFilterFactory
                 ,
-                infrastructureMonitorMapper: new
+                infrastructureMonitor: new
                     InfrastructureMonitorMapper
                     (
                         timeService: cx.TimeService
@@ -828,7 +828,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                         memoryCacheInfrastructureMonitors: memoryCacheDriver.InfrastructureMonitor
                     )
                 ,
-                memoryCache: memoryCacheDriver
+                actualDtoMemoryCache: memoryCacheDriver
             );
             RemoveMapper(mapperDriver.MapperId).SilentDispose();
             AddMapper(mapperDriver);
@@ -879,7 +879,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                 ,
                 selectFilterFactory: m_selectFilterFactory
                 ,
-                infrastructureMonitorMapper: new
+                infrastructureMonitor: new
                     InfrastructureMonitorMapper
                     (
                         timeService: cx.TimeService
@@ -893,7 +893,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                         memoryCacheInfrastructureMonitors: memoryCacheDriverCard.InfrastructureMonitor
                     )
                 ,
-                memoryCache: memoryCacheDriverCard
+                actualDtoMemoryCache: memoryCacheDriverCard
             );
             RemoveMapper(mapperDriverCard.MapperId).SilentDispose();
             AddMapper(mapperDriverCard);
@@ -944,7 +944,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                 ,
                 selectFilterFactory: m_selectFilterFactory
                 ,
-                infrastructureMonitorMapper: new
+                infrastructureMonitor: new
                     InfrastructureMonitorMapper
                     (
                         timeService: cx.TimeService
@@ -958,7 +958,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                         memoryCacheInfrastructureMonitors: memoryCacheDriverDddFile.InfrastructureMonitor
                     )
                 ,
-                memoryCache: memoryCacheDriverDddFile
+                actualDtoMemoryCache: memoryCacheDriverDddFile
             );
             RemoveMapper(mapperDriverDddFile.MapperId).SilentDispose();
             AddMapper(mapperDriverDddFile);
@@ -1009,7 +1009,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                 ,
                 selectFilterFactory: m_selectFilterFactory
                 ,
-                infrastructureMonitorMapper: new
+                infrastructureMonitor: new
                     InfrastructureMonitorMapper
                     (
                         timeService: cx.TimeService
@@ -1023,7 +1023,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
                         memoryCacheInfrastructureMonitors: memoryCacheDriverDddFileData.InfrastructureMonitor
                     )
                 ,
-                memoryCache: memoryCacheDriverDddFileData
+                actualDtoMemoryCache: memoryCacheDriverDddFileData
             );
             RemoveMapper(mapperDriverDddFileData.MapperId).SilentDispose();
             AddMapper(mapperDriverDddFileData);

@@ -1,0 +1,32 @@
+// Stand-in for the SydeVia.Wattle3 framework: a binary serializer over the MessagePack package.
+
+using MessagePack;
+using MessagePack.Resolvers;
+
+namespace SydeVia.Wattle3.Utils
+{
+    public interface IBinarySerializer<T>
+    {
+        byte[] Serialize(T value);
+
+        T Deserialize(byte[] data);
+    }
+
+    /// <summary>
+    /// Serializes public properties by name, so the types need no MessagePack attributes.
+    /// </summary>
+    public sealed class BinarySerializerAsMessagePack<T> : IBinarySerializer<T>
+    {
+        private static readonly MessagePackSerializerOptions s_options = ContractlessStandardResolver.Options;
+
+        public byte[] Serialize(T value)
+        {
+            return MessagePackSerializer.Serialize(value, s_options);
+        }
+
+        public T Deserialize(byte[] data)
+        {
+            return MessagePackSerializer.Deserialize<T>(data, s_options);
+        }
+    }
+}
