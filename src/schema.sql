@@ -16,7 +16,7 @@ CREATE SEQUENCE Sequence_Th_Nkmactivate_Event;
 CREATE SEQUENCE Sequence_Th_Nkmidentity_Event;
 CREATE SEQUENCE Sequence_Th_Navigation_Aggregates_Log;
 
-CREATE TABLE SystemSetting (Id uuid PRIMARY KEY, Value text NOT NULL);
+CREATE TABLE SystemSetting (Id uuid NOT NULL, Value text NOT NULL);
 
 CREATE TABLE TablePartition (Id bigint PRIMARY KEY, CreateDate timestamp NOT NULL, TableName text NOT NULL,
   PartitionName text NOT NULL, Day date NOT NULL, MinGroupId bigint NOT NULL, MaxNotIncludeGroupId bigint NOT NULL,

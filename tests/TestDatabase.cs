@@ -88,6 +88,17 @@ public abstract class DatabaseTest : IDisposable
         TestDatabase.Execute(Database.ConnectionString, sql);
     }
 
+    /// <summary>
+    /// Reads one value behind the mappers' back.
+    /// </summary>
+    protected object Scalar(string sql)
+    {
+        using var connection = new NpgsqlConnection(Database.ConnectionString);
+        connection.Open();
+        using var command = new NpgsqlCommand(sql, connection);
+        return command.ExecuteScalar();
+    }
+
     public void Dispose()
     {
         Session.Dispose();
