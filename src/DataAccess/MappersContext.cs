@@ -16,7 +16,7 @@ namespace SydeVia.Tachograph.Processing.DataAccess.PostgreSql
 
         public TimeSpan? TimeStatisticsStep { get; set; }
 
-        public MappersCacheActualStateDtoSettings MappersCacheActualStateDtoSettings { get; set; } = new MappersCacheActualStateDtoSettings();
+        public MappersCacheActualStateDtoSettings MappersCacheActualStateDtoSettings { get; } = new MappersCacheActualStateDtoSettings();
     }
 
     /// <summary>

@@ -1,3 +1,5 @@
+using SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements;
+
 namespace SydeVia.Tachograph.Processing.Generated.Interface
 {
     /// <summary>
@@ -29,39 +31,12 @@ namespace SydeVia.Tachograph.Processing.Generated.Interface
         public static readonly Guid DriverDddFile = new Guid("8ea70d88-361a-4127-935b-548675d67eb6");
         public static readonly Guid DriverDddFileData = new Guid("a7bb134e-4164-43e6-b784-d9fb3a0199f7");
 
-        private static readonly Dictionary<Guid, string> s_displayNames = new Dictionary<Guid, string>
-        {
-            [ChangeTracker] = "Контроль изменений",
-            [Customer] = "Пользователь",
-            [SystemLog] = "Системный лог",
-            [TablePartition] = "Партиция таблицы БД",
-            [Task] = "Задание",
-            [Tachograph] = "Тахограф",
-            [TachographCustomerProfile] = "Профиль пользователя тахографа",
-            [TachographEventTop] = "Идентификационные данные тахографа",
-            [TachographIdentityEvent] = "Идентификационные данные тахографа",
-            [TachographNkmIdentityEvent] = "Идентификационные данные НКМ",
-            [TachographNavigationEvent] = "Состояние тахографа и навигация",
-            [TachographNkmActivateEvent] = "Активация НКМ",
-            [TachographIdentitySnapshot] = "Снимок - идентификационные данные тахографа",
-            [TachographNkmIdentitySnapshot] = "Снимок - идентификационные данные НКМ",
-            [TachographNavigationSnapshot] = "Снимок - состояние тахографа и навигация",
-            [TachographNkmActivateSnapshot] = "Снимок - активация НКМ",
-            [TachographNavigationAggregates] = "Агрегаты - состояние тахографа и навигация",
-            [TachographNavigationAggregatesLog] = "История агрегатов - состояние тахографа и навигация",
-            [Driver] = "Водитель",
-            [CustomerDriver] = "Водитель пользователя",
-            [DriverCard] = "Карта водителя",
-            [DriverDddFile] = "Карточка файла DDD водителя",
-            [DriverDddFileData] = "Файл DDD водителя",
-        };
-
         /// <summary>
-        /// The description of the mapper's domain object; null for an unknown id.
+        /// The description of the mapper's domain object in the schema; null for an unknown id.
         /// </summary>
         public static string GetDisplayName(Guid mapperId)
         {
-            return s_displayNames.TryGetValue(mapperId, out var displayName) ? displayName : null;
+            return PostgreSqlSchemaQueriesProvider.Schema.Objects.FirstOrDefault(o => o.Id == mapperId)?.Description;
         }
     }
 }

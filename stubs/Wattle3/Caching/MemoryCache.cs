@@ -41,14 +41,14 @@ namespace SydeVia.Wattle3.Caching
         private readonly ConcurrentDictionary<long, byte[]> m_items = new ConcurrentDictionary<long, byte[]>();
         private readonly MemoryCacheMapperActualStateDtoSettings m_settings;
         private readonly LocksPoolEx<long> m_locksPool;
-        private readonly IBinarySerializer<T> m_serializer;
+        private readonly BinarySerializerAsMessagePack<T> m_serializer;
 
         public MemoryCacheMapperActualStateDto(
             ITimeService timeService,
             MemoryCacheMapperActualStateDtoSettings settings,
             string displayName,
             LocksPoolEx<long> locksPool,
-            IBinarySerializer<T> serializer,
+            BinarySerializerAsMessagePack<T> serializer,
             IMappersExceptionPolicy exceptionPolicy,
             string infrastructureMonitorDisplayName,
             Guid infrastructureMonitorParentId,
@@ -56,9 +56,9 @@ namespace SydeVia.Wattle3.Caching
             TimeSpan? timeStatisticsStep,
             object concurrentLockMapOptions)
         {
-            m_settings = settings ?? throw new ArgumentNullException(nameof(settings));
-            m_locksPool = locksPool ?? throw new ArgumentNullException(nameof(locksPool));
-            m_serializer = serializer ?? throw new ArgumentNullException(nameof(serializer));
+            m_settings = settings;
+            m_locksPool = locksPool;
+            m_serializer = serializer;
             InfrastructureMonitor = new MemoryCacheInfrastructureMonitor();
         }
 

@@ -5,17 +5,10 @@ using MessagePack.Resolvers;
 
 namespace SydeVia.Wattle3.Utils
 {
-    public interface IBinarySerializer<T>
-    {
-        byte[] Serialize(T value);
-
-        T Deserialize(byte[] data);
-    }
-
     /// <summary>
     /// Serializes public properties by name, so the types need no MessagePack attributes.
     /// </summary>
-    public sealed class BinarySerializerAsMessagePack<T> : IBinarySerializer<T>
+    public sealed class BinarySerializerAsMessagePack<T>
     {
         private static readonly MessagePackSerializerOptions s_options = ContractlessStandardResolver.Options;
 

@@ -36,7 +36,6 @@ namespace SydeVia.Wattle3.Utils
         /// </summary>
         public static Guid New(string text)
         {
-            if (text == null) { throw new ArgumentNullException(nameof(text)); }
             var hash = MD5.HashData(Encoding.UTF8.GetBytes(text));
             hash[6] = (byte)((hash[6] & 0x0F) | 0x30);
             hash[8] = (byte)((hash[8] & 0x3F) | 0x80);

@@ -18,8 +18,6 @@ namespace SydeVia.Wattle3.Mappers.PostgreSql
 
         public void Insert(IPostgreSqlMappersSession session, IEnumerable<T> data)
         {
-            if (session == null) { throw new ArgumentNullException(nameof(session)); }
-            if (data == null) { throw new ArgumentNullException(nameof(data)); }
             using var command = session.CreateCommand();
             using var binaryImport = command.Connection!.BeginBinaryImport(GetImportCommand());
             foreach (var instance in data)
@@ -32,8 +30,6 @@ namespace SydeVia.Wattle3.Mappers.PostgreSql
 
         public async ValueTask InsertAsync(IPostgreSqlMappersSession session, IEnumerable<T> data, CancellationToken cancellationToken)
         {
-            if (session == null) { throw new ArgumentNullException(nameof(session)); }
-            if (data == null) { throw new ArgumentNullException(nameof(data)); }
             await using var command = await session.CreateCommandAsync(cancellationToken).ConfigureAwait(false);
             await using var binaryImport = await command.Connection!.BeginBinaryImportAsync(GetImportCommand(), cancellationToken).ConfigureAwait(false);
             foreach (var instance in data)

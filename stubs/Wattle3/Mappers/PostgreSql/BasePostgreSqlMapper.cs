@@ -31,7 +31,7 @@ namespace SydeVia.Wattle3.Mappers.PostgreSql
             IInfrastructureMonitorMapper infrastructureMonitor = null,
             IMemoryCache<T, long> actualDtoMemoryCache = null)
         {
-            m_exceptionPolicy = exceptionPolicy ?? throw new ArgumentNullException(nameof(exceptionPolicy));
+            m_exceptionPolicy = exceptionPolicy;
             MapperId = mapperId;
             m_actualDtoMemoryCache = actualDtoMemoryCache;
         }
@@ -44,7 +44,6 @@ namespace SydeVia.Wattle3.Mappers.PostgreSql
         /// </summary>
         protected void ExpandCommand(NpgsqlCommand command, string where = null, string orderBy = null, string limit = null, IPostgreSqlMapperSelectFilter selectFilter = null)
         {
-            if (command == null) { throw new ArgumentNullException(nameof(command)); }
             var conditions = new List<string>();
             if (!string.IsNullOrWhiteSpace(where))
             {

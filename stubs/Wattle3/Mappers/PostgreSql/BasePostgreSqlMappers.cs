@@ -9,7 +9,7 @@ namespace SydeVia.Wattle3.Mappers.PostgreSql
     /// <summary>
     /// Keeps one mapper per MapperId and opens sessions over the connection string.
     /// </summary>
-    public abstract class BasePostgreSqlMappers : IMappers
+    public abstract class BasePostgreSqlMappers
     {
         private readonly Dictionary<Guid, IMapper> m_mappers = new Dictionary<Guid, IMapper>();
         private readonly string m_connectionString;
@@ -17,8 +17,8 @@ namespace SydeVia.Wattle3.Mappers.PostgreSql
 
         protected BasePostgreSqlMappers(IMappersExceptionPolicy exceptionPolicy, string connectionString, ITimeService timeService, TimeSpan? timeStatisticsStep, int commandTimeout)
         {
-            ExceptionPolicy = exceptionPolicy ?? throw new ArgumentNullException(nameof(exceptionPolicy));
-            m_connectionString = connectionString ?? throw new ArgumentNullException(nameof(connectionString));
+            ExceptionPolicy = exceptionPolicy;
+            m_connectionString = connectionString;
             m_commandTimeout = commandTimeout;
         }
 
@@ -31,11 +31,7 @@ namespace SydeVia.Wattle3.Mappers.PostgreSql
 
         protected void AddMapper(IMapper mapper)
         {
-            if (mapper == null) { throw new ArgumentNullException(nameof(mapper)); }
-            if (!m_mappers.TryAdd(mapper.MapperId, mapper))
-            {
-                throw new InvalidOperationException($"Маппер '{GetMapperDisplayName(mapper.MapperId)}' [{mapper.MapperId}] уже зарегистрирован.");
-            }
+            m_mappers.Add(mapper.MapperId, mapper);
         }
 
         /// <summary>
@@ -62,15 +58,7 @@ namespace SydeVia.Wattle3.Mappers.PostgreSql
         public PostgreSqlMappersSession OpenSession()
         {
             var connection = new NpgsqlConnection(m_connectionString);
-            try
-            {
-                connection.Open();
-            }
-            catch
-            {
-                connection.Dispose();
-                throw;
-            }
+            connection.Open();
             return new PostgreSqlMappersSession(connection, m_commandTimeout);
         }
     }

@@ -24,7 +24,7 @@ namespace SydeVia.Wattle3.Mappers.PostgreSql
     {
         public PostgreSqlMapperSelectFilterContext(PostgreSqlSchemaQueries schema)
         {
-            Schema = schema ?? throw new ArgumentNullException(nameof(schema));
+            Schema = schema;
         }
 
         public PostgreSqlSchemaQueries Schema { get; }
@@ -39,12 +39,11 @@ namespace SydeVia.Wattle3.Mappers.PostgreSql
 
         public PostgreSqlMapperSelectFilterFactory(PostgreSqlMapperSelectFilterContext context)
         {
-            m_context = context ?? throw new ArgumentNullException(nameof(context));
+            m_context = context;
         }
 
         public IPostgreSqlMapperSelectFilter Create(Guid objectId, IReadOnlyDictionary<string, object> fieldValues)
         {
-            if (fieldValues == null) { throw new ArgumentNullException(nameof(fieldValues)); }
             var schemaObject = m_context.Schema.Objects.FirstOrDefault(o => o.Id == objectId)
                 ?? throw new ArgumentException($"Объект '{objectId}' не описан в схеме.", nameof(objectId));
             var conditions = new List<KeyValuePair<string, object>>();

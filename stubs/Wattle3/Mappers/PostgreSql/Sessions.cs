@@ -23,7 +23,7 @@ namespace SydeVia.Wattle3.Mappers.PostgreSql
 
         public PostgreSqlMappersSession(NpgsqlConnection connection, int commandTimeout)
         {
-            m_connection = connection ?? throw new ArgumentNullException(nameof(connection));
+            m_connection = connection;
             m_commandTimeout = commandTimeout;
         }
 
@@ -34,7 +34,6 @@ namespace SydeVia.Wattle3.Mappers.PostgreSql
 
         public ValueTask<IMappersSession> GetMappersSessionAsync(CancellationToken cancellationToken)
         {
-            cancellationToken.ThrowIfCancellationRequested();
             return ValueTask.FromResult<IMappersSession>(this);
         }
 
@@ -47,7 +46,6 @@ namespace SydeVia.Wattle3.Mappers.PostgreSql
 
         public ValueTask<NpgsqlCommand> CreateCommandAsync(CancellationToken cancellationToken)
         {
-            cancellationToken.ThrowIfCancellationRequested();
             return ValueTask.FromResult(CreateCommand());
         }
 
