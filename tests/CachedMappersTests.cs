@@ -87,11 +87,12 @@ public sealed class CachedMappersTests : DatabaseTest
 
         Assert.Equal("two", (await mapper.GetRawAsync(Session, 1)).Password);
         Sql("UPDATE Customer SET Password = 'three'");
-        Assert.Equal("two", mapper.Get(Session, 1).Password);
+        var cached = mapper.Get(Session, 1);
+        Assert.Equal("two", cached.Password);
 
         var updated = mapper.Update(Session, new CustomerDtoChanged
         {
-            Id = 1, Revision = 1, CreateDate = date, ModificationDate = date, Login = "login",
+            Id = 1, Revision = 1, CreateDate = cached.CreateDate, ModificationDate = cached.ModificationDate, Login = "login",
             Password = new ChangeTracked<string>("four", true), Profile = new ChangeTracked<string>("{}", false),
         });
         Sql("UPDATE Customer SET Password = 'five'");

@@ -34,7 +34,7 @@ namespace SydeVia.Wattle3.Caching
 
     /// <summary>
     /// Keeps a serialized copy of each record, so a caller never shares an instance with the
-    /// cache; while its settings' Enabled is false it stores and answers nothing.
+    /// cache; while its settings' Enabled is false it answers nothing, and Set drops the key's entry.
     /// </summary>
     public sealed class MemoryCacheMapperActualStateDto<T> : IMemoryCache<T, long>
     {
@@ -77,7 +77,7 @@ namespace SydeVia.Wattle3.Caching
 
         public void Set(long key, T value)
         {
-            if (!m_settings.Enabled.Value) { return; }
+            if (!m_settings.Enabled.Value) { Remove(key); return; }
             var data = m_serializer.Serialize(value);
             lock (m_locksPool.GetLock(key))
             {

@@ -6,11 +6,13 @@ using MessagePack.Resolvers;
 namespace SydeVia.Wattle3.Utils
 {
     /// <summary>
-    /// Serializes public properties by name, so the types need no MessagePack attributes.
+    /// Serializes public properties by name, so the types need no MessagePack attributes;
+    /// DateTime values come back unchanged, Kind included.
     /// </summary>
     public sealed class BinarySerializerAsMessagePack<T>
     {
-        private static readonly MessagePackSerializerOptions s_options = ContractlessStandardResolver.Options;
+        private static readonly MessagePackSerializerOptions s_options = ContractlessStandardResolver.Options.WithResolver(
+            CompositeResolver.Create(NativeDateTimeResolver.Instance, ContractlessStandardResolver.Instance));
 
         public byte[] Serialize(T value)
         {
