@@ -55,7 +55,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
 			Partitions = new PartitionsManager(
 				exceptionPolicy,
 				TableName,
-				(ComplexIdentity.Level)2,
+				ComplexIdentity.Level.Level2,
 				false);
 		}
 
@@ -79,7 +79,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
 			Partitions = new PartitionsManager(
 				exceptionPolicy,
 				TableName,
-				(ComplexIdentity.Level)2,
+				ComplexIdentity.Level.Level2,
 				false);
 		}
 		#endregion
