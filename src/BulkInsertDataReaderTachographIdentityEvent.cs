@@ -17,22 +17,22 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
 		{
 			// Each call fills the next column of the current row, so these five writes must stay
 			// in the COPY column order and stay in step with DoInsertObject.
-			await binaryImport.WriteAsync((long) instance.Id, NpgsqlTypes.NpgsqlDbType.Bigint, cancellationToken).ConfigureAwait(false);
+			await binaryImport.WriteAsync(instance.Id, NpgsqlTypes.NpgsqlDbType.Bigint, cancellationToken).ConfigureAwait(false);
 			// Written as timestamp without time zone, so the DateTime is stored as given and its
 			// Kind is not recorded.
-			await binaryImport.WriteAsync((System.DateTime) instance.CreateDate, NpgsqlTypes.NpgsqlDbType.Timestamp, cancellationToken).ConfigureAwait(false);
-			await binaryImport.WriteAsync((long) instance.TachographId, NpgsqlTypes.NpgsqlDbType.Bigint, cancellationToken).ConfigureAwait(false);
-			await binaryImport.WriteAsync((long) instance.CustomerId, NpgsqlTypes.NpgsqlDbType.Bigint, cancellationToken).ConfigureAwait(false);
-			await binaryImport.WriteAsync((byte[]) instance.Data, NpgsqlTypes.NpgsqlDbType.Bytea, cancellationToken).ConfigureAwait(false);
+			await binaryImport.WriteAsync(instance.CreateDate, NpgsqlTypes.NpgsqlDbType.Timestamp, cancellationToken).ConfigureAwait(false);
+			await binaryImport.WriteAsync(instance.TachographId, NpgsqlTypes.NpgsqlDbType.Bigint, cancellationToken).ConfigureAwait(false);
+			await binaryImport.WriteAsync(instance.CustomerId, NpgsqlTypes.NpgsqlDbType.Bigint, cancellationToken).ConfigureAwait(false);
+			await binaryImport.WriteAsync(instance.Data, NpgsqlTypes.NpgsqlDbType.Bytea, cancellationToken).ConfigureAwait(false);
 		}
 		
 		protected override void DoInsertObject(NpgsqlBinaryImporter binaryImport, TachographIdentityEventDtoNew instance)
 		{
-			binaryImport.Write((long) instance.Id, NpgsqlTypes.NpgsqlDbType.Bigint);
-			binaryImport.Write((System.DateTime) instance.CreateDate, NpgsqlTypes.NpgsqlDbType.Timestamp);
-			binaryImport.Write((long) instance.TachographId, NpgsqlTypes.NpgsqlDbType.Bigint);
-			binaryImport.Write((long) instance.CustomerId, NpgsqlTypes.NpgsqlDbType.Bigint);
-			binaryImport.Write((byte[]) instance.Data, NpgsqlTypes.NpgsqlDbType.Bytea);
+			binaryImport.Write(instance.Id, NpgsqlTypes.NpgsqlDbType.Bigint);
+			binaryImport.Write(instance.CreateDate, NpgsqlTypes.NpgsqlDbType.Timestamp);
+			binaryImport.Write(instance.TachographId, NpgsqlTypes.NpgsqlDbType.Bigint);
+			binaryImport.Write(instance.CustomerId, NpgsqlTypes.NpgsqlDbType.Bigint);
+			binaryImport.Write(instance.Data, NpgsqlTypes.NpgsqlDbType.Bytea);
 		}
 		
 		protected override string GetImportCommand()

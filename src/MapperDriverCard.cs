@@ -173,7 +173,7 @@ namespace SydeVia.Tachograph.Processing.Generated.PostgreSql.Implements
               // stop part way; sequence values already taken are not returned to the sequence.
               cancellationToken.ThrowIfCancellationRequested();
 
-              Int64 itemId = (Int64)reader.GetInt64(indexId);
+              Int64 itemId = reader.GetInt64(indexId);
               id.Add(itemId);
             }
             return id;

@@ -776,7 +776,7 @@ FROM th_identity_snapshot WHERE (Id = @Id)";
                     command.Parameters.Add(parameter_Old_Revision);
                     var parameter_New_Revision = new NpgsqlParameter<long>(@"@New_Revision", NpgsqlDbType.Bigint) { TypedValue = result.Revision };
                     command.Parameters.Add(parameter_New_Revision);
-                    var parameter_Id = new NpgsqlParameter<long>(@"@Id", NpgsqlDbType.Bigint) { TypedValue = (long)data.Id };
+                    var parameter_Id = new NpgsqlParameter<long>(@"@Id", NpgsqlDbType.Bigint) { TypedValue = data.Id };
                     command.Parameters.Add(parameter_Id);
 
                     command.Prepare();
@@ -850,7 +850,7 @@ FROM th_identity_snapshot WHERE (Id = @Id)";
                     command.Parameters.Add(parameter_Old_Revision);
                     var parameter_New_Revision = new NpgsqlParameter<long>(@"@New_Revision", NpgsqlDbType.Bigint) { TypedValue = result.Revision };
                     command.Parameters.Add(parameter_New_Revision);
-                    var parameter_Id = new NpgsqlParameter<long>(@"@Id", NpgsqlDbType.Bigint) { TypedValue = (long)data.Id };
+                    var parameter_Id = new NpgsqlParameter<long>(@"@Id", NpgsqlDbType.Bigint) { TypedValue = data.Id };
                     command.Parameters.Add(parameter_Id);
 
                     await command.PrepareAsync(cancellationToken).ConfigureAwait(false);
@@ -995,7 +995,7 @@ VALUES
                     command.Parameters.Add(parameter_TachographId);
                     var parameter_CustomerId = new NpgsqlParameter<long>(@"@CustomerId", NpgsqlDbType.Bigint) { TypedValue = result.CustomerId };
                     command.Parameters.Add(parameter_CustomerId);
-                    var parameter_Id = new NpgsqlParameter<long>(@"@Id", NpgsqlDbType.Bigint) { TypedValue = (long)data.Id };
+                    var parameter_Id = new NpgsqlParameter<long>(@"@Id", NpgsqlDbType.Bigint) { TypedValue = data.Id };
                     command.Parameters.Add(parameter_Id);
                     var parameter_New_Revision = new NpgsqlParameter<long>(@"@New_Revision", NpgsqlDbType.Bigint) { TypedValue = Constants.StartRevision };
                     command.Parameters.Add(parameter_New_Revision);
@@ -1082,7 +1082,7 @@ VALUES
                     command.Parameters.Add(parameter_TachographId);
                     var parameter_CustomerId = new NpgsqlParameter<long>(@"@CustomerId", NpgsqlDbType.Bigint) { TypedValue = result.CustomerId };
                     command.Parameters.Add(parameter_CustomerId);
-                    var parameter_Id = new NpgsqlParameter<long>(@"@Id", NpgsqlDbType.Bigint) { TypedValue = (long)data.Id };
+                    var parameter_Id = new NpgsqlParameter<long>(@"@Id", NpgsqlDbType.Bigint) { TypedValue = data.Id };
                     command.Parameters.Add(parameter_Id);
                     var parameter_New_Revision = new NpgsqlParameter<long>(@"@New_Revision", NpgsqlDbType.Bigint) { TypedValue = Constants.StartRevision };
                     command.Parameters.Add(parameter_New_Revision);

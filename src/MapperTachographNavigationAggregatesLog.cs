@@ -723,7 +723,7 @@ VALUES
 			command.Parameters.Add(parameterCreateDate);
 			NpgsqlParameter<long> parameterTachographId = new("@TachographId", NpgsqlDbType.Bigint) { TypedValue = result.TachographId };
 			command.Parameters.Add(parameterTachographId);
-			command.Parameters.Add("@Data", NpgsqlDbType.Bytea).Value = (byte[])result.Data;
+			command.Parameters.Add("@Data", NpgsqlDbType.Bytea).Value = result.Data;
 			NpgsqlParameter<long> parameterCustomerId = new("@CustomerId", NpgsqlDbType.Bigint) { TypedValue = result.CustomerId };
 			command.Parameters.Add(parameterCustomerId);
 			NpgsqlParameter<long> parameterCustomerProfileId = new("@CustomerProfileId", NpgsqlDbType.Bigint) { TypedValue = result.CustomerProfileId };
@@ -802,7 +802,7 @@ VALUES
 			command.Parameters.Add(parameterCreateDate);
 			NpgsqlParameter<long> parameterTachographId = new("@TachographId", NpgsqlDbType.Bigint) { TypedValue = result.TachographId };
 			command.Parameters.Add(parameterTachographId);
-			command.Parameters.Add("@Data", NpgsqlDbType.Bytea).Value = (byte[])result.Data;
+			command.Parameters.Add("@Data", NpgsqlDbType.Bytea).Value = result.Data;
 			NpgsqlParameter<long> parameterCustomerId = new("@CustomerId", NpgsqlDbType.Bigint) { TypedValue = result.CustomerId };
 			command.Parameters.Add(parameterCustomerId);
 			NpgsqlParameter<long> parameterCustomerProfileId = new("@CustomerProfileId", NpgsqlDbType.Bigint) { TypedValue = result.CustomerProfileId };
