@@ -924,10 +924,9 @@ WHERE
 					//-- EndFile='{AppProject}/DataAccess.PostgreSql/Scripts/Implements/{DomainObject}/{Mapper.Interface}/Update.IdEntityId.cs.sql'
 					;
 
-				var cmd = sqlCommon;
 				using var command = typedSession.CreateCommand();
 				command.CommandType = CommandType.Text;
-				command.CommandText = cmd;
+				command.CommandText = sqlCommon;
 				// The new revision is both written to the row and compared against the stored one,
 				// so the same value must feed both uses of the parameter.
 				var parameterNewRevision = new NpgsqlParameter<long>("@New_Revision", NpgsqlTypes.NpgsqlDbType.Bigint) { TypedValue = result.Revision };
@@ -1005,10 +1004,9 @@ WHERE
 						//-- EndFile='{AppProject}/DataAccess.PostgreSql/Scripts/Implements/{DomainObject}/{Mapper.Interface}/Update.IdEntityId.cs.sql'
 						;
 
-				var cmd = sqlCommon;
 				await using var command = await typedSession.CreateCommandAsync(cancellationToken).ConfigureAwait(false);
 				command.CommandType = CommandType.Text;
-				command.CommandText = cmd;
+				command.CommandText = sqlCommon;
 				var parameterNewRevision = new NpgsqlParameter<long>("@New_Revision", NpgsqlTypes.NpgsqlDbType.Bigint) { TypedValue = result.Revision };
 				command.Parameters.Add(parameterNewRevision);
 				var parameterId = new NpgsqlParameter<long>("@Id", NpgsqlTypes.NpgsqlDbType.Bigint) { TypedValue = data.Id };

@@ -1448,9 +1448,9 @@ FROM driver_ddd_file_data";
             {
                 try
                 {
-                    var typedSession__ = (IPostgreSqlMappersSession)session;
+                    var typedSession = (IPostgreSqlMappersSession)session;
 
-                    command = typedSession__.CreateCommand();
+                    command = typedSession.CreateCommand();
                     command.CommandType = System.Data.CommandType.Text;
                     // The interpolated string contains only a constant verbatim string. Paging
                     // values are never put into the SQL text; they are passed as parameters.
